@@ -17,7 +17,6 @@ class RFATranslatorAssemblyResolver: IDisposable
         // working directory.
         currentFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         AppDomain.CurrentDomain.AssemblyResolve += currentDomain_AssemblyResolve;
-        GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -26,7 +25,6 @@ class RFATranslatorAssemblyResolver: IDisposable
     void UnregisterHandler()
     {
         AppDomain.CurrentDomain.AssemblyResolve -= currentDomain_AssemblyResolve;
-        GC.KeepAlive(this);
     }
 
     ///<summary>
@@ -73,7 +71,6 @@ class RFATranslatorAssemblyResolver: IDisposable
         // over instead of throwing here.
         if(!File.Exists(fileName)) // check that it's there.
         {
-            GC.KeepAlive(this);
             return null;
         }
         // LoadFrom puts the assembly in the load-from context, so its own dependencies are probed
@@ -83,7 +80,6 @@ class RFATranslatorAssemblyResolver: IDisposable
         {
             throw new System.IO.FileLoadException(string.Format("Failed to load {0} from {1}.", dllName, currentFolder));
         }
-        GC.KeepAlive(this);
         return asm;
     }
 
@@ -104,7 +100,6 @@ class RFATranslatorAssemblyResolver: IDisposable
     {
         Dispose(true);
         GC.SuppressFinalize(this);
-        GC.KeepAlive(this);
     }
 
 #endregion
