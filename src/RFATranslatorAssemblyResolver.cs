@@ -45,9 +45,7 @@ class RFATranslatorAssemblyResolver: IDisposable
         string dllName;
         if(assemblyName.Contains(",")) // Strip the version number info from the assembly filename
         {
-            var endIndex = assemblyName.IndexOf(",");
-            const string dllExtension = ".dll";
-            dllName = assemblyName.Substring(0,endIndex)+ dllExtension;
+            dllName = assemblyName.Substring(0, assemblyName.IndexOf(",")) + ".dll";
         }
         else
         {
