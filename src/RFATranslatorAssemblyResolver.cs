@@ -76,7 +76,7 @@ class RFATranslatorAssemblyResolver: IDisposable
         var asm = Assembly.LoadFrom(fileName);
         if (asm == null)
         {
-            throw new System.IO.FileLoadException(string.Format("Failed to load {0} from {1}.", dllName, currentFolder));
+            throw new FileLoadException(string.Format("Failed to load {0} from {1}.", dllName, currentFolder));
         }
         return asm;
     }
